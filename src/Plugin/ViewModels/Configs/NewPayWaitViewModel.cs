@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using Plugin.App.Enums;
 using Plugin.App.Interfaces;
 using QRCoder;
-using QRCoder.Xaml;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Resto.Front.Api;

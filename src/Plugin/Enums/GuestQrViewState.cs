@@ -1,0 +1,12 @@
+namespace Plugin.App.Enums
+{
+	/// <summary>
+	/// Состояние экрана гостя с QR-кодом.
+	/// </summary>
+	public enum GuestQrViewState
+	{
+		Wait,
+		Paid,
+		Cancel
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Plugin.Sdk.Wpf.Dialogs.Diagnostics.Models;
+
+namespace Plugin.App.Interfaces
+{
+	/// <summary>
+	/// Диагностика плагина.
+	/// </summary>
+	public interface IDiagnosticService
+	{
+		IEnumerable<DiagnosticItem> GetDiagnosticItems();
+	}
+}

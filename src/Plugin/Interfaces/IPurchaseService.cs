@@ -1,0 +1,9 @@
+namespace Plugin.App.Interfaces
+{
+	/// <summary>
+	/// Покупки плагина.
+	/// </summary>
+	public interface IPurchaseService
+	{
+	}
+}
