@@ -66,13 +66,13 @@ namespace Plugin.App
 			var operations = container.Resolve<IOperationService>();
 			var dialogService = container.Resolve<IDialogService>();
 
+			void ShowWindow<TViewModel>(IViewManager viewManager) where TViewModel : IRoutableViewModel =>
+				dialogService.ShowWindow(screen => container.Resolve<TViewModel>(
+					new TypedParameter(typeof(IScreen), screen), new TypedParameter(typeof(IViewManager), viewManager)));
+
 			_registrations.Add(operations.RegisterPaymentSystem(container.Resolve<NewPayPaymentProcessor>()));
-			_registrations.Add(operations.AddButtonToPluginsMenu("NewPay", viewManager =>
-				dialogService.ShowWindow(screen => container.Resolve<NewPayConfiguratorViewModel>(
-					new TypedParameter(typeof(IScreen), screen), new TypedParameter(typeof(IViewManager), viewManager)))));
-			_registrations.Add(operations.AddButtonToPluginsMenu("Интерфейс", viewManager =>
-				dialogService.ShowWindow(screen => container.Resolve<UiConfiguratorViewModel>(
-					new TypedParameter(typeof(IScreen), screen), new TypedParameter(typeof(IViewManager), viewManager)))));
+			_registrations.Add(operations.AddButtonToPluginsMenu("NewPay", ShowWindow<NewPayConfiguratorViewModel>));
+			_registrations.Add(operations.AddButtonToPluginsMenu("Интерфейс", ShowWindow<UiConfiguratorViewModel>));
 			_registrations.Add(operations.AddButtonToPluginsMenu("Диагностика", viewManager =>
 				viewManager.ShowOkPopup("Диагностика", string.Join("\n", container.Resolve<IDiagnosticService>()
 					.GetDiagnosticItems()

@@ -28,13 +28,7 @@ namespace Plugin.Sdk.Wpf.Services
 		{
 			_dispatcher.Value.Invoke(() =>
 			{
-				var window = new Window
-				{
-					Title = title,
-					SizeToContent = SizeToContent.WidthAndHeight,
-					WindowStartupLocation = WindowStartupLocation.CenterScreen,
-					Topmost = true
-				};
+				var window = AppRouterScreen.CreateWindow(title);
 				var button = new Button { Content = buttonText, IsDefault = true };
 				button.Click += (sender, args) => window.Close();
 				window.Content = new StackPanel

@@ -12,13 +12,7 @@ namespace Plugin.Sdk.Wpf.ViewModels
 	{
 		public AppRouterScreen()
 		{
-			View = new Window
-			{
-				Title = "NewPay",
-				SizeToContent = SizeToContent.WidthAndHeight,
-				WindowStartupLocation = WindowStartupLocation.CenterScreen,
-				Topmost = true
-			};
+			View = CreateWindow("NewPay");
 
 			Router.CurrentViewModel
 				.Where(viewModel => viewModel != null)
@@ -37,5 +31,19 @@ namespace Plugin.Sdk.Wpf.ViewModels
 		/// Окно экрана.
 		/// </summary>
 		public Window View { get; }
+
+		/// <summary>
+		/// Создаёт окно плагина: по размеру содержимого, посреди экрана, поверх iikoFront.
+		/// </summary>
+		internal static Window CreateWindow(string title)
+		{
+			return new Window
+			{
+				Title = title,
+				SizeToContent = SizeToContent.WidthAndHeight,
+				WindowStartupLocation = WindowStartupLocation.CenterScreen,
+				Topmost = true
+			};
+		}
 	}
 }
