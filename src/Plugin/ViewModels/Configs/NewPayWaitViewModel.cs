@@ -29,6 +29,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 		private readonly Func<bool> _isForceComplete;
 		private readonly Action _onCancel;
 		private readonly Action _onComplete;
+		private int _finished;
 
 		public NewPayWaitViewModel(ILogger logger,
 			IScreen screen,
@@ -142,7 +143,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 		{
 			return Observable.StartAsync(() => Task.Factory.StartNew(() =>
 			{
-				if (string.IsNullOrEmpty(StatusMessage))
+				if (Interlocked.Exchange(ref _finished, 1) == 0)
 				{
 					Dispatcher.Invoke(() =>
 					{
@@ -180,7 +181,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 		{
 			return Observable.StartAsync(() => Task.Factory.StartNew(() =>
 			{
-				if (string.IsNullOrEmpty(StatusMessage))
+				if (Interlocked.Exchange(ref _finished, 1) == 0)
 				{
 					Dispatcher.Invoke(() =>
 					{
