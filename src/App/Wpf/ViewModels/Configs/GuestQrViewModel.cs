@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Plugin.App.Enums;
@@ -37,31 +36,29 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 			SetPaidStateCommand = ReactiveCommand.CreateFromObservable(SetPaidState);
 			SetCancelStateCommand = ReactiveCommand.CreateFromObservable(SetCancelState);
 
-			var disposables = new CompositeDisposable();
+			_disposables = new CompositeDisposable();
 
-			disposables.Add(
+			_disposables.Add(
 				GenerateQrCodeCommand.ThrownExceptions
 					.Subscribe(ex =>
 					{
 						logger.Error(ex, ex.Message);
 					})
 			);
-			disposables.Add(
+			_disposables.Add(
 				SetPaidStateCommand.ThrownExceptions
 					.Subscribe(ex =>
 					{
 						logger.Error(ex, ex.Message);
 					})
 			);
-			disposables.Add(
+			_disposables.Add(
 				SetCancelStateCommand.ThrownExceptions
 					.Subscribe(ex =>
 					{
 						logger.Error(ex, ex.Message);
 					})
 			);
-
-			_disposables = disposables;
 		}
 
 		[Reactive]
@@ -70,7 +67,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 		[Reactive]
 		public GuestQrViewState State { get; set; }
 
-		public Dispatcher Dispatcher => ((DispatcherObject)(this.HostScreen as AppRouterScreen).View).Dispatcher;
+		public Dispatcher Dispatcher => (this.HostScreen as AppRouterScreen).View.Dispatcher;
 
 		public string UrlPathSegment => nameof(GuestQrViewModel);
 
@@ -126,7 +123,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 			{
 				try
 				{
-					((Window)(this.HostScreen as AppRouterScreen).View).Close();
+					(this.HostScreen as AppRouterScreen).View.Close();
 				}
 				finally
 				{

@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Plugin.App.Enums;
@@ -57,23 +56,23 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 			CompleteCommand = ReactiveCommand.CreateFromObservable(Complete);
 			ForceCheckCommand = ReactiveCommand.CreateFromObservable(ForceCheck);
 
-			var disposables = new CompositeDisposable();
+			_disposables = new CompositeDisposable();
 
-			disposables.Add(
+			_disposables.Add(
 				CancelCommand.ThrownExceptions
 					.Subscribe(ex =>
 					{
 						logger.Error(ex, ex.Message);
 					})
 			);
-			disposables.Add(
+			_disposables.Add(
 				CompleteCommand.ThrownExceptions
 					.Subscribe(ex =>
 					{
 						logger.Error(ex, ex.Message);
 					})
 			);
-			disposables.Add(
+			_disposables.Add(
 				Observable
 					.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(1), RxApp.MainThreadScheduler)
 					.Subscribe(_ =>
@@ -81,7 +80,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 						Timer = Timer.Add(TimeSpan.FromSeconds(1));
 					})
 			);
-			disposables.Add(
+			_disposables.Add(
 				Observable
 					.Timer(TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(5), RxApp.MainThreadScheduler)
 					.Subscribe(x =>
@@ -102,8 +101,6 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 						});
 					})
 			);
-
-			_disposables = disposables;
 		}
 
 		[Reactive]
@@ -127,7 +124,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 		[Reactive]
 		public DrawingImage QrCodeSource { get; set; }
 
-		public Dispatcher Dispatcher => ((DispatcherObject)(this.HostScreen as AppRouterScreen).View).Dispatcher;
+		public Dispatcher Dispatcher => (this.HostScreen as AppRouterScreen).View.Dispatcher;
 
 		public string UrlPathSegment => nameof(NewPayWaitViewModel);
 
@@ -165,7 +162,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 						{
 							try
 							{
-								((Window) (this.HostScreen as AppRouterScreen).View).Close();
+								(this.HostScreen as AppRouterScreen).View.Close();
 							}
 							finally
 							{
@@ -203,7 +200,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 						{
 							try
 							{
-								((Window) (this.HostScreen as AppRouterScreen).View).Close();
+								(this.HostScreen as AppRouterScreen).View.Close();
 							}
 							finally
 							{
